@@ -48,10 +48,10 @@ namespace RstViewModels.Autofac
             builder.RegisterType<DeleteVolumeViewModel>()
                 .Keyed<IContextWithReload>(VolumeContextEnum.DeleteVolume);
 
-            // StorageContextEnum.RemoveAll is keyed on a different enum from the volume contexts,
-            // so it is looked up with that enum's value.
+            // The storage overview is keyed on a different enum from the volume contexts; the
+            // Manage page asks for it under StorageContextEnum.Default.
             builder.RegisterType<ManageStorageViewModel>()
-               .Keyed<IContextWithReload>(StorageContextEnum.RemoveAll)
+               .Keyed<IContextWithReload>(StorageContextEnum.Default)
                .WithAttributeFiltering();
 
             builder.RegisterType<MarkAsSpareDiskViewModel>()

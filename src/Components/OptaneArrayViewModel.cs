@@ -57,6 +57,7 @@ namespace RstViewModels.Components
             _totalSize = string.Empty;
             // The name is set once here; Update never changes it.
             _name = _resourceFetcher.Fetch(ResourceKeys.OptaneArrayVolume);
+            _model.Updated += OnModelUpdate;
             Update();
         }
 
@@ -150,6 +151,7 @@ namespace RstViewModels.Components
 
         public void Dispose()
         {
+            _model.Updated -= OnModelUpdate;
             ClearViewModels();
         }
 
@@ -205,8 +207,7 @@ namespace RstViewModels.Components
         #region private methods
 
         /// <summary>
-        /// Nothing here subscribes this handler to the model, so an array is refreshed only by its
-        /// own constructor.
+        /// Subscribed in the constructor and removed in Dispose, so the array follows its model.
         /// </summary>
         private void OnModelUpdate(Object sender, EventArgs e)
         {

@@ -44,6 +44,7 @@ namespace RstViewModels.Manage
 			_diskModels = diskModels;
 			_volumeActions = volumeActions;
 			IsCancelEnabled = true;
+			IsRebuildEnabled = true;
 			DiskToRebuildTo = new List<IDiskViewModel>();
 			SetupRebuildDisks();
 			// First throws when no disk passes the verifier, so this screen cannot be built
@@ -53,9 +54,6 @@ namespace RstViewModels.Manage
 
 		public bool IsCancelEnabled { get; private set; }
 
-		/// <summary>
-		/// Never set to true here, so it stays false unless something else sets it.
-		/// </summary>
 		public bool IsRebuildEnabled { get; private set; }
 
 		public ICommand RebuildVolumeCommand => new RelayCommand(Rebuild);

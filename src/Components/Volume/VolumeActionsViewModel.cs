@@ -1,5 +1,5 @@
 using Autofac.Features.AttributeFilters;
-using RST;
+using Types = RST.Types;
 using RstInterfaces.ActivityManagement;
 using RstInterfaces.Base;
 using RstInterfaces.Components;
@@ -152,6 +152,11 @@ namespace RstViewModels.Components.Volume
 		private bool CanDelete()
 		{
 			return _model.IsSystemVolume == false;
+		}
+
+		private bool CanInitialize()
+		{
+			return !_model.IsInitialized && _model.State == Types.VolumeStateEnum.VSTE_NORMAL;
 		}
 
 		private bool CanVerify()

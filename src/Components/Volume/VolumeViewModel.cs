@@ -1,4 +1,4 @@
-using RST;
+using Types = RST.Types;
 using RstInterfaces.Base;
 using RstInterfaces.Components;
 using RstInterfaces.Components.Volume;
