@@ -68,6 +68,7 @@ namespace RstInterfaces.Components
     {
         SystemStatusEnum SystemStatus { get; }
         IEnumerable<PersistentEventsEnum> PersistentEvents { get; }
+        string DriverVersion { get; }
     }
 
     public interface IOptaneControllerModel
