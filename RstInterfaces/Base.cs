@@ -94,7 +94,7 @@ namespace RstInterfaces.Exceptions
 {
     using System;
 
-    public enum ErrorCode { NameEmpty, NameTooLong, NameInvalidCharacters, DiskNotFree, DiskIsSystemDisk, DiskOnOtherBus, DiskTooSmall, VolumeNotNormal, VolumeNotDegraded, VolumeNotFailed, NoFreeSpace, NoOtherLevel, NoDiskPair }
+    public enum ErrorCode { NameEmpty, NameTooLong, NameInvalidCharacters, DiskNotFree, DiskIsSystemDisk, DiskOnOtherBus, DiskTooSmall, VolumeNotNormal, VolumeNotDegraded, VolumeNotFailed, NoRebuildDisk, NoFreeSpace, NoOtherLevel, NoDiskPair }
 
     /// <summary>An error reported by the storage service.</summary>
     public class HsaExceptionBase : Exception

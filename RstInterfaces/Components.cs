@@ -58,7 +58,6 @@ namespace RstInterfaces.Components
 
     public interface IControllerModel
     {
-        string Name { get; }
         ControllerTypeEnum Type { get; }
         bool? IsAHCIMode { get; }
         IEnumerable<RaidLevelEnum> SupportedRaidLevels { get; }
@@ -147,8 +146,6 @@ namespace RstInterfaces.Components.Volume
 
     public interface IVolumeViewModel : IComponentViewModel, IDisposable
     {
-        IVolumePropertiesViewModel Properties { get; }
-        IVolumeActionsViewModel Actions { get; }
     }
 }
 

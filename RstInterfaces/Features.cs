@@ -151,7 +151,6 @@ namespace RstInterfaces.Alerts
     public interface IAlertViewModel : IContext
     {
         bool Dismissed { get; }
-        IAlertModel AlertModel { get; }
     }
 }
 
@@ -288,7 +287,6 @@ namespace RstInterfaces.Optane.Models
     public interface IOptaneDiskPair
     {
         IDiskModel FastDisk { get; }
-        IDiskModel SlowDisk { get; }
         NgsaFileCacheModeEnum FileCacheModeRecommended { get; }
     }
 

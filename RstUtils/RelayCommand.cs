@@ -36,7 +36,5 @@ namespace RstUtils
                 _execute(parameter);
             }
         }
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

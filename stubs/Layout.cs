@@ -39,7 +39,6 @@ namespace RstStubs
 
     public class ControllerLayout
     {
-        public string Name { get; set; }
         public ControllerTypeEnum Type { get; set; }
         public bool? AhciMode { get; set; }
         public List<RaidLevelEnum> RaidLevels { get; set; } = new List<RaidLevelEnum>();

@@ -94,7 +94,6 @@ namespace RstStubs
 
     public class ControllerModel : IControllerModel
     {
-        public string Name { get; set; }
         public ControllerTypeEnum Type { get; set; }
         public bool? IsAHCIMode { get; set; }
         public IEnumerable<RaidLevelEnum> SupportedRaidLevels { get; set; }

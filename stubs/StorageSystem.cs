@@ -40,7 +40,7 @@ namespace RstStubs
         public StorageSystem(Layout layout)
         {
             Layout = layout;
-            Controllers = layout.Controllers.Select(c => new ControllerModel { Name = c.Name, Type = c.Type, IsAHCIMode = c.AhciMode, SupportedRaidLevels = c.RaidLevels }).ToList();
+            Controllers = layout.Controllers.Select(c => new ControllerModel { Type = c.Type, IsAHCIMode = c.AhciMode, SupportedRaidLevels = c.RaidLevels }).ToList();
             DiskList = layout.Disks.Select(d => new DiskModel
             {
                 Id = d.Id, Model = d.Model, SerialNumber = d.Serial, Type = d.Type, ControllerType = d.Controller,

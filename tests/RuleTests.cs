@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using RST.Types;
 using RstInterfaces.Base;
 using RstInterfaces.Components;
@@ -99,9 +100,11 @@ namespace RstTests
             Assert.True(markAsNormal.Validate(Volume(RaidLevelEnum.Raid0, VolumeStateEnum.VSTE_FAILED, 2, 100)));
             Assert.False(markAsNormal.Validate(Volume(RaidLevelEnum.Raid0, VolumeStateEnum.VSTE_NORMAL, 2, 100)));
 
-            var rebuild = new VerifierRebuildVolume(Fetcher);
+            var rebuild = new VerifierRebuildVolume(Fetcher, new[] { Disk(DiskUsageEnum.Spare) });
             Assert.True(rebuild.Validate(Volume(RaidLevelEnum.Raid1, VolumeStateEnum.VSTE_DEGRADED, 1, 100)));
             Assert.False(rebuild.Validate(Volume(RaidLevelEnum.Raid1, VolumeStateEnum.VSTE_FAILED, 1, 100)));
+            Assert.False(new VerifierRebuildVolume(Fetcher, new[] { Disk(DiskUsageEnum.Free, 50) }).Validate(Volume(RaidLevelEnum.Raid1, VolumeStateEnum.VSTE_DEGRADED, 1, 100), out codes));
+            Assert.Equal(new[] { ErrorCode.NoRebuildDisk }, codes);
         }
 
         [Fact]
@@ -254,7 +257,7 @@ namespace RstTests
         }
 
         [Fact]
-        public void Confirmation_AnswersFailureWhenTheServiceRefusesTheVolume()
+        public async Task Confirmation_AnswersFailureWhenTheServiceRefusesTheVolume()
         {
             using var host = new TestHost();
             var data = new RAIDDataModel { RaidLevel = RaidLevelEnum.Raid1, Size = RaidRules.GiB };
@@ -263,9 +266,9 @@ namespace RstTests
             using var confirmation = new RAIDConfirmationModel(data, host.Storage, host.Storage);
             Assert.True(confirmation.CanCreateVolume());
 
-            Assert.Equal((false, (IVolumeModel)null), confirmation.CreateVolume().Result);
-            Assert.False(confirmation.SetWriteBackCache().Result.Item1);
-            Assert.False(confirmation.InitializeParity().Result.Item1);
+            Assert.Equal((false, (IVolumeModel)null), await confirmation.CreateVolume());
+            Assert.False((await confirmation.SetWriteBackCache()).Item1);
+            Assert.False((await confirmation.InitializeParity()).Item1);
         }
     }
 

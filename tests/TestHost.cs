@@ -26,8 +26,8 @@ namespace RstTests
     {
         const string BaseLayout = @"{
   ""operationStepMilliseconds"": 1, ""driverVersion"": ""18.7.6.1010"", ""installerVersion"": ""17.11.0.1000"",
-  ""controllers"": [ { ""name"": ""SATA"", ""type"": ""SATA"", ""raidLevels"": [ ""Raid0"", ""Raid1"", ""Raid10"", ""Raid5"" ] },
-                   { ""name"": ""PCIe"", ""type"": ""PCIe"", ""raidLevels"": [ ""Raid0"", ""Raid1"" ] } ],
+  ""controllers"": [ { ""type"": ""SATA"", ""raidLevels"": [ ""Raid0"", ""Raid1"", ""Raid10"", ""Raid5"" ] },
+                   { ""type"": ""PCIe"", ""raidLevels"": [ ""Raid0"", ""Raid1"" ] } ],
   ""disks"": [
     { ""id"": ""s0"", ""model"": ""SSD A"", ""type"": ""SSD"", ""sizeGiB"": 238, ""port"": 0, ""systemDisk"": true, ""usage"": ""ArrayMember"" },
     { ""id"": ""s1"", ""model"": ""SSD B"", ""type"": ""SSD"", ""sizeGiB"": 238, ""port"": 1, ""usage"": ""ArrayMember"" },

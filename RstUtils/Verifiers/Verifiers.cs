@@ -191,17 +191,28 @@ namespace RstUtils.Verifiers
     }
 
     /// <summary>
-    /// Only a degraded volume can be rebuilt.
+    /// A degraded volume can be rebuilt while a disk can take the missing member's place.
     /// </summary>
     public class VerifierRebuildVolume : Verifier<IVolumeModel>
     {
-        public VerifierRebuildVolume(IResourceFetcher resourceFetcher) : base(resourceFetcher) { }
+        private readonly IEnumerable<IDiskModel> _diskModels;
+        private readonly DiskForVolumeRebuildVerifier _diskVerifier;
+
+        public VerifierRebuildVolume(IResourceFetcher resourceFetcher, IEnumerable<IDiskModel> diskModels) : base(resourceFetcher)
+        {
+            _diskModels = diskModels;
+            _diskVerifier = new DiskForVolumeRebuildVerifier(resourceFetcher);
+        }
 
         protected override IEnumerable<ErrorCode> Check(IVolumeModel volume)
         {
             if (volume.State != VolumeStateEnum.VSTE_DEGRADED)
             {
                 yield return ErrorCode.VolumeNotDegraded;
+            }
+            else if (!_diskModels.Any(d => _diskVerifier.Validate((d, volume))))
+            {
+                yield return ErrorCode.NoRebuildDisk;
             }
         }
     }

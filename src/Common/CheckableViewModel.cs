@@ -56,7 +56,5 @@ namespace RstViewModels.Common
                 }
             }
         }
-
-        public override string ToString() => Content?.ToString() ?? string.Empty;
     }
 }

@@ -15,23 +15,38 @@ using System.Threading.Tasks;
 namespace RstViewModels.Manage
 {
 	/// <summary>
+	/// Base of the screens that run one action on a volume; the toast names the volume.
+	/// </summary>
+	public abstract class VolumeActionViewModel : ManageActionViewModel
+	{
+		protected readonly IVolumeModel _model;
+		protected readonly IVolumeActions _volumeActions;
+
+		protected VolumeActionViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast,
+			ResourceKeys titleKey, ResourceKeys successKey, ResourceKeys failureKey)
+			: base(contextSwitcher, resourceFetcher, toast, titleKey, successKey, failureKey)
+		{
+			model.ThrowOnNull(nameof(model));
+			volumeActions.ThrowOnNull(nameof(volumeActions));
+			_model = model;
+			_volumeActions = volumeActions;
+		}
+
+		protected override string Subject => _model.Name;
+	}
+
+	/// <summary>
 	/// Renames a volume to a new name that the volume name verifier accepts.
 	/// </summary>
-	public class RenameVolumeViewModel : ManageActionViewModel
+	public class RenameVolumeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
 		string _newName;
 
 		public RenameVolumeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast,
 			[KeyFilter(VerifiersEnum.VolumeNameVerifier)] IVerifier<string> nameVerifier)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.RenameVolumeTitle, ResourceKeys.RenameVolumeSuccess, ResourceKeys.RenameVolumeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.RenameVolumeTitle, ResourceKeys.RenameVolumeSuccess, ResourceKeys.RenameVolumeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
 			nameVerifier.ThrowOnNull(nameof(nameVerifier));
-			_model = model;
-			_volumeActions = volumeActions;
 			NameVerifier = nameVerifier;
 			_newName = model.Name;
 		}
@@ -56,8 +71,6 @@ namespace RstViewModels.Manage
 			}
 		}
 
-		protected override string Subject => _model.Name;
-
 		protected override bool CanRunAction() => NewName != _model.Name && NameVerifier.Validate(NewName);
 
 		protected override Task<bool> InvokeAction() => _volumeActions.RenameVolumeAction.InvokeAsyc((_model, NewName));
@@ -66,23 +79,14 @@ namespace RstViewModels.Manage
 	/// <summary>
 	/// Deletes a volume; the data on it is lost.
 	/// </summary>
-	public class DeleteVolumeViewModel : ManageActionViewModel
+	public class DeleteVolumeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
-
 		public DeleteVolumeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.DeleteVolumeTitle, ResourceKeys.DeleteVolumeSuccess, ResourceKeys.DeleteVolumeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.DeleteVolumeTitle, ResourceKeys.DeleteVolumeSuccess, ResourceKeys.DeleteVolumeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 		}
 
 		public override string DataTemplateResourceName => "DeleteVolumeTemplate";
-
-		protected override string Subject => _model.Name;
 
 		protected override Task<bool> InvokeAction() => _volumeActions.DeleteVolumeAction.InvokeAsyc(_model);
 	}
@@ -90,23 +94,14 @@ namespace RstViewModels.Manage
 	/// <summary>
 	/// Starts the initialization of a volume's parity.
 	/// </summary>
-	public class InitializeVolumeViewModel : ManageActionViewModel
+	public class InitializeVolumeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
-
 		public InitializeVolumeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.InitializeTitle, ResourceKeys.InitializeSucceeded, ResourceKeys.InitializeFailed)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.InitializeTitle, ResourceKeys.InitializeSucceeded, ResourceKeys.InitializeFailed)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 		}
 
 		public override string DataTemplateResourceName => "InitializeVolumeTemplate";
-
-		protected override string Subject => _model.Name;
 
 		protected override Task<bool> InvokeAction() => _volumeActions.InitializeVolumeAction.InvokeAsyc(_model);
 	}
@@ -114,23 +109,14 @@ namespace RstViewModels.Manage
 	/// <summary>
 	/// Starts the verification of a volume's data.
 	/// </summary>
-	public class VerifyVolumeViewModel : ManageActionViewModel
+	public class VerifyVolumeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
-
 		public VerifyVolumeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.VerifyVolumeTitle, ResourceKeys.VerifyVolumeSuccess, ResourceKeys.VerifyVolumeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.VerifyVolumeTitle, ResourceKeys.VerifyVolumeSuccess, ResourceKeys.VerifyVolumeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 		}
 
 		public override string DataTemplateResourceName => "VerifyVolumeTemplate";
-
-		protected override string Subject => _model.Name;
 
 		protected override Task<bool> InvokeAction() => _volumeActions.VerifyVolumeAction.InvokeAsyc(_model);
 	}
@@ -138,19 +124,13 @@ namespace RstViewModels.Manage
 	/// <summary>
 	/// Sets another cache policy on a volume.
 	/// </summary>
-	public class ChangeCacheModeViewModel : ManageActionViewModel
+	public class ChangeCacheModeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
 		VolumeCachePolicyEnum _selectedCachePolicy;
 
 		public ChangeCacheModeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.ChangeCacheModeTitle, ResourceKeys.ChangeCacheModeSuccess, ResourceKeys.ChangeCacheModeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.ChangeCacheModeTitle, ResourceKeys.ChangeCacheModeSuccess, ResourceKeys.ChangeCacheModeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 			_selectedCachePolicy = model.CachePolicy;
 		}
 
@@ -168,8 +148,6 @@ namespace RstViewModels.Manage
 			}
 		}
 
-		protected override string Subject => _model.Name;
-
 		protected override bool CanRunAction() => SelectedCachePolicy != _model.CachePolicy;
 
 		protected override Task<bool> InvokeAction() => _volumeActions.SetVolumeCachePolicyAction.InvokeAsyc((_model, SelectedCachePolicy));
@@ -179,19 +157,13 @@ namespace RstViewModels.Manage
 	/// Grows a volume into the free space of its array, up to the size that space allows for
 	/// the volume's RAID level.
 	/// </summary>
-	public class IncreaseVolumeSizeViewModel : ManageActionViewModel
+	public class IncreaseVolumeSizeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
 		ulong _newSize;
 
 		public IncreaseVolumeSizeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.IncreaseVolumeSizeTitle, ResourceKeys.IncreaseVolumeSizeSuccess, ResourceKeys.IncreaseVolumeSizeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.IncreaseVolumeSizeTitle, ResourceKeys.IncreaseVolumeSizeSuccess, ResourceKeys.IncreaseVolumeSizeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 			var diskCount = model.Array.Disks.Count();
 			MaxVolumeSize = model.TotalSize + RaidRules.MaxVolumeSize(model.RaidLevel, diskCount, model.Array.FreeSize / (ulong)Math.Max(diskCount, 1));
 			_newSize = MaxVolumeSize;
@@ -215,8 +187,6 @@ namespace RstViewModels.Manage
 
 		public string NewSizeText => NewSize.Format();
 
-		protected override string Subject => _model.Name;
-
 		protected override bool CanRunAction() => NewSize > MinVolumeSize && NewSize <= MaxVolumeSize;
 
 		protected override Task<bool> InvokeAction() => _volumeActions.VolumeExpandAction.InvokeAsyc((_model, NewSize));
@@ -225,19 +195,13 @@ namespace RstViewModels.Manage
 	/// <summary>
 	/// Migrates a volume to one of the RAID levels its disks allow.
 	/// </summary>
-	public class ChangeRaidTypeViewModel : ManageActionViewModel
+	public class ChangeRaidTypeViewModel : VolumeActionViewModel
 	{
-		readonly IVolumeModel _model;
-		readonly IVolumeActions _volumeActions;
 		RaidLevelEnum? _selectedRaidLevel;
 
 		public ChangeRaidTypeViewModel(IVolumeModel model, IContextSwitcher contextSwitcher, IVolumeActions volumeActions, IResourceFetcher resourceFetcher, IToast toast)
-			: base(contextSwitcher, resourceFetcher, toast, ResourceKeys.ChangeRaidTypeTitle, ResourceKeys.ChangeRaidTypeSuccess, ResourceKeys.ChangeRaidTypeFailure)
+			: base(model, contextSwitcher, volumeActions, resourceFetcher, toast, ResourceKeys.ChangeRaidTypeTitle, ResourceKeys.ChangeRaidTypeSuccess, ResourceKeys.ChangeRaidTypeFailure)
 		{
-			model.ThrowOnNull(nameof(model));
-			volumeActions.ThrowOnNull(nameof(volumeActions));
-			_model = model;
-			_volumeActions = volumeActions;
 			AvailableRaidLevels = VerifierChangeRaidType.TargetLevels(model).ToList();
 			_selectedRaidLevel = AvailableRaidLevels.Cast<RaidLevelEnum?>().FirstOrDefault();
 		}
@@ -255,8 +219,6 @@ namespace RstViewModels.Manage
 				OnPropertyChanged(string.Empty);
 			}
 		}
-
-		protected override string Subject => _model.Name;
 
 		protected override bool CanRunAction() => SelectedRaidLevel.HasValue && AvailableRaidLevels.Contains(SelectedRaidLevel.Value);
 

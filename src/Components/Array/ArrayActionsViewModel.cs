@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
@@ -52,16 +51,10 @@ namespace RstViewModels.Components.Array
 
         private void SwitchToView(object contextObj)
         {
-            ArrayContextEnum context;
-            try
+            if (contextObj.TryToEnum(out ArrayContextEnum context))
             {
-                context = (ArrayContextEnum)Enum.ToObject(typeof(ArrayContextEnum), contextObj);
+                _contextSwitcher.SwitchContext(context, _model);
             }
-            catch
-            {
-                return;
-            }
-            _contextSwitcher.SwitchContext(context, _model);
         }
     }
 }

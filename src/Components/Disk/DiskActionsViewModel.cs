@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Input;
 using Autofac.Features.AttributeFilters;
 using RST.Types;
@@ -43,16 +42,10 @@ namespace RstViewModels.Components.Disk
 
         private void SwitchToView(object contextObj)
         {
-            DiskContextEnum context;
-            try
+            if (contextObj.TryToEnum(out DiskContextEnum context))
             {
-                context = (DiskContextEnum)Enum.ToObject(typeof(DiskContextEnum), contextObj);
+                _contextSwitcher.SwitchContext(context, _model);
             }
-            catch
-            {
-                return;
-            }
-            _contextSwitcher.SwitchContext(context, _model);
         }
     }
 }
