@@ -75,10 +75,6 @@ namespace RstViewModels.Manage
 
 		async void RunAction()
 		{
-			if (!IsActionEnabled)
-			{
-				return;
-			}
 			// The subject is read before the action, which may change it (a rename) or remove it.
 			var subject = Subject;
 			IsCancelEnabled = false;
