@@ -77,8 +77,6 @@ namespace RstStubs
 
         public IHybridDiskModel HybridDiskModel => _storage.HybridDisks.FirstOrDefault(h => h.FastDisk != null && h.FastDisk.Id == SelectedDiskPair?.FastDisk.Id);
 
-        public NgsaFileCacheModeEnum? Mode => _mode;
-
         private SupportLayout Support => _storage.Layout.Acceleration.Support;
 
         public void SetEnableMode(NgsaFileCacheModeEnum mode) => _mode = mode;
@@ -100,6 +98,7 @@ namespace RstStubs
                 ((DiskModel)pair.FastDisk).Usage = DiskUsageEnum.ArrayMember;
                 ((DiskModel)pair.SlowDisk).Usage = DiskUsageEnum.ArrayMember;
                 _storage.OptaneControllerList.Add(new OptaneControllerModel { FastDisk = pair.FastDisk, SlowDisk = pair.SlowDisk, IsSystemVolume = pair.SlowDisk.IsSystemDisk });
+                _host.Record("acceleration enabled in mode " + _mode);
             });
         }
 
