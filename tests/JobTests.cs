@@ -1,10 +1,16 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Autofac;
 using RST.Types;
 using RstInterfaces.Base;
 using RstInterfaces.Optane.Models;
+using RstInterfaces.Settings;
 using RstStubs;
 using RstViewModels.About;
 using RstViewModels.Components;
+using RstViewModels.Components.HybridDisk;
 using RstViewModels.Informations.Notes;
 using RstViewModels.Manage;
 using RstViewModels.Optane;
@@ -100,6 +106,12 @@ namespace RstTests
 
             Assert.Same(overview, host.Overview);
             Assert.Equal(3, overview.Volumes.Count);
+
+            using var noSlowDisk = new TestHost(l => { l["hybridDisks"][0]["slowDisk"] = "gone"; l["acceleratedPairs"][0]["slowDisk"] = "gone"; });
+            var hybrid = (HybridDiskViewModel)Assert.Single(noSlowDisk.Overview.HybridDisks);
+            Assert.Equal("N/A", ((OptaneVolumeViewModel)hybrid.Volume).UsableDriveCapacity);
+            var optaneArray = (OptaneArrayViewModel)Assert.Single(noSlowDisk.Overview.OptaneArrays);
+            Assert.Equal(("N/A", 1), (optaneArray.TotalSize, optaneArray.Disks.Count));
         }
 
         [Fact]
@@ -301,6 +313,9 @@ namespace RstTests
             configuration.NextCommand.Execute(null);
 
             var confirmation = Assert.IsType<RAIDConfirmationViewModel>(page.SelectedContent);
+            confirmation.BackCommand.Execute(null);
+            Assert.IsType<RAIDConfigurationViewModel>(page.SelectedContent).NextCommand.Execute(null);
+            confirmation = Assert.IsType<RAIDConfirmationViewModel>(page.SelectedContent);
             Assert.False(confirmation.CreateVolumeCommand.CanExecute(null));
             confirmation.DeleteDataChecked = true;
             confirmation.CreateVolumeCommand.Execute(null);
@@ -366,6 +381,20 @@ namespace RstTests
             Assert.False(host.Storage.Layout.InformationWindow);
             Assert.Equal("notification settings opened", Assert.Single(host.System.Requests));
             Assert.IsType<SettingsVMDRemappingViewModel>(settings.SelectedContent);
+
+            host.Main.SwitchMainContext(MainContextEnum.Settings);
+            host.Main.SwitchMainContext(MainContextEnum.Info);
+            var statusHandlers = (Delegate)typeof(SettingsModel).GetField(nameof(SettingsModel.SettingsStatusUpdated), BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(host.Container.Resolve<ISettingsModel>());
+            Assert.Single(statusHandlers.GetInvocationList());
+
+            using var unknown = new TestHost(l => l["rebuildOnHotPlug"] = null);
+            var unknownPage = (SettingsViewModel)((SettingsMainViewModel)unknown.Main.SettingsMainViewModel).SelectedContent;
+            var changed = new List<string>();
+            unknownPage.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            unknownPage.IsAutomaticRebuildOnHotPlugEnabled = true;
+            Assert.Contains(nameof(SettingsViewModel.IsAutomaticRebuildOnHotPlugEnabled), changed);
+            Assert.Null(unknownPage.IsAutomaticRebuildOnHotPlugEnabled);
         }
 
         [Fact]

@@ -391,6 +391,12 @@ namespace RstTests
             actions.ChangeWindowFlushingStateCommand.Execute(null);
             Assert.True(host.Volume("Data").WindowsFlushingEnabled);
             Assert.Equal("The setting was changed: enable.", host.LastToast);
+
+            actions = host.VolumeActions("Mirror");
+            actions.WindowFlushingBufferCheck.IsChecked = true;
+            actions.ChangeWindowFlushingStateCommand.Execute(null);
+            Assert.Null(actions.WindowFlushingBufferCheck.IsChecked);
+            Assert.Equal("Could not disable the setting.", host.LastToast);
         }
 
         [Fact]

@@ -17,9 +17,10 @@ namespace RstViewModels.Autofac
                 .WithAttributeFiltering();
 
             // Keyed as plain IContext, so callers must resolve these with SettingsContextEnum keys
-            // and not with IContextWithReload.
+            // and not with IContextWithReload. The settings page disposes the pages it replaces.
             builder.RegisterType<SettingsViewModel>()
-                .Keyed<IContext>(SettingsContextEnum.Default);
+                .Keyed<IContext>(SettingsContextEnum.Default)
+                .ExternallyOwned();
 
             builder.RegisterType<SettingsVMDRemappingViewModel>()
                 .Keyed<IContext>(SettingsContextEnum.VMDRemapping);

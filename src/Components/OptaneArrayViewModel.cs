@@ -175,13 +175,19 @@ namespace RstViewModels.Components
         }
         
         /// <summary>
-        /// Disks are added fast first, then slow, which fixes their display order. A null disk is
-        /// passed on to the factory unchecked.
+        /// Disks are added fast first, then slow, which fixes their display order. A missing disk
+        /// is left out.
         /// </summary>
         protected void CreateViewModels(IDiskModel fastDisk, IDiskModel slowDisk, IOptaneControllerModel optaneControllerModel)
         {
-            Disks.Add(_diskViewModelFunc(fastDisk));
-            Disks.Add(_diskViewModelFunc(slowDisk));
+            if (fastDisk != null)
+            {
+                Disks.Add(_diskViewModelFunc(fastDisk));
+            }
+            if (slowDisk != null)
+            {
+                Disks.Add(_diskViewModelFunc(slowDisk));
+            }
             Volumes.Add(_volumeViewModelFunc(optaneControllerModel));
         }
 

@@ -147,13 +147,13 @@ namespace RstViewModels.Components
         #region protected methods
 
         /// <summary>
-        /// Runs on every model update. Capacity is read from the slow disk without a null check,
-        /// unlike the array, which falls back to NA.
+        /// Runs on every model update. Capacity is read from the slow disk; without one it shows
+        /// NA, as the array does.
         /// </summary>
         protected virtual void Update()
         {
             Status = _resourceFetcher.GetEnumString(_model.OptaneVolumeConcatState);
-            UsableDriveCapacity = _model.SlowDisk.TotalSize.Format();
+            UsableDriveCapacity = _model.SlowDisk != null ? _model.SlowDisk.TotalSize.Format() : _resourceFetcher.Fetch(ResourceKeys.NA);
             
             // A three-state flag: null shows NA, true shows Yes, false shows No.
             SystemVolume = _model.IsSystemVolume == null ? _resourceFetcher.Fetch(ResourceKeys.NA) :

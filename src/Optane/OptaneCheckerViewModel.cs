@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 
 using RstInterfaces.Components;
@@ -39,13 +40,13 @@ namespace RstViewModels.Optane
             _controllersFunc = controllersFunc;
             _optaneStausFunc = optaneStatusFunc;
 
-            CheckViewModels = new List<CheckViewModel>();
+            CheckViewModels = new ObservableCollection<CheckViewModel>();
             // Runs once by hand so the list is filled before the first status event.
             ModelOnStatusChanged(this, null);
             Model.StatusChanged += ModelOnStatusChanged;
         }
 
-        public List<CheckViewModel> CheckViewModels { get; }
+        public ObservableCollection<CheckViewModel> CheckViewModels { get; }
 
         public override string DataTemplateResourceName => "OptaneCheckerView";
 
@@ -114,7 +115,7 @@ namespace RstViewModels.Optane
 
                 if (!Model.OptaneStatus.HasSupported_DiskPairs)
                 {
-                    CheckViewModels.Add(new CheckViewModel(_resourceFetcher.Fetch(ResourceKeys.diskpairCheckFailedMessage), _resourceFetcher.Fetch(ResourceKeys.diskpairCheckFailedSuggestion), "DISKPAIR_CHECK_FAILED "));
+                    CheckViewModels.Add(new CheckViewModel(_resourceFetcher.Fetch(ResourceKeys.diskpairCheckFailedMessage), _resourceFetcher.Fetch(ResourceKeys.diskpairCheckFailedSuggestion), "DISKPAIR_CHECK_FAILED"));
                 }
 
                 if (!Model.OptaneStatus.HasEnoughVolumeSlots)

@@ -114,6 +114,8 @@ namespace RstViewModels.RAID
             // on the model with the value just read from it.
             _volumeSize = _creationModel.VolumeSize;
             SetVolumeText();
+            IsWriteBackCacheChecked = _creationModel.IsWriteBackCacheChecked;
+            IsInitChecked = _creationModel.IsInitializationParityChecked;
             // An empty property name tells the view to refresh every binding at once.
             OnPropertyChanged(string.Empty);
         }

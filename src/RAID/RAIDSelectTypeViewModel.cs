@@ -199,7 +199,7 @@ namespace RstViewModels.RAID
 
         private void SetInitialRaidLevel()
         {
-            SelectedRaidInfo = AvailableRaids.Where(x => x.RaidLevel == _selectionModel.SelectedRaidLevel).FirstOrDefault();
+            SelectedRaidInfo = AvailableRaids.Where(x => x.RaidLevel == _selectionModel.SelectedRaidLevel && x.IsEnabled).FirstOrDefault();
             if (SelectedRaidInfo != null)
             {
                 SelectedRaidInfo.IsSelected = true;

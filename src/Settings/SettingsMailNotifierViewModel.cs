@@ -398,29 +398,42 @@ namespace RstViewModels.Settings
         /// <summary>
         /// The buttons stay disabled during the whole sequence. The order matters: the config file
         /// is written before the service is installed, the registry value is set, and the service
-        /// is restarted. The service must exist before it can be restarted.
+        /// is restarted. The service must exist before it can be restarted. A failed step enables
+        /// the buttons again and leaves the screen open.
         /// </summary>
         private async Task Save()
         {
             AreButtonsEnabled = false;
 
-            // Empty slots are kept here, unlike in the test send, so the stored list has one entry
-            // for every slot shown.
-            _mailNotifierModel.Recipients = _recipients.Select(x => x.Value).ToList();
-            _mailNotifierModel.SaveConfigToFile();
-            await _mailNotifierModel.InstallServiceIfNotExistsAsync();
-            _registryWrapper.SetMailServiceRegistryValue(true);
-            await _mailNotifierModel.RestartServiceAsync();
+            try
+            {
+                // Empty slots are kept here, unlike in the test send, so the stored list has one
+                // entry for every slot shown.
+                _mailNotifierModel.Recipients = _recipients.Select(x => x.Value).ToList();
+                _mailNotifierModel.SaveConfigToFile();
+                await _mailNotifierModel.InstallServiceIfNotExistsAsync();
+                _registryWrapper.SetMailServiceRegistryValue(true);
+                await _mailNotifierModel.RestartServiceAsync();
 
-            // The two-second pause holds the buttons disabled after the restart and before leaving
-            // the screen.
-            await Task.Delay(TimeSpan.FromSeconds(2));
-
-            AreButtonsEnabled = true;
+                // The two-second pause holds the buttons disabled after the restart and before
+                // leaving the screen.
+                await Task.Delay(TimeSpan.FromSeconds(2));
+            }
+            catch (Exception)
+            {
+                return;
+            }
+            finally
+            {
+                AreButtonsEnabled = true;
+            }
 
             _contextSwitcher.SetDefaultContext();
         }
 
+        /// <summary>
+        /// A failed send enables the button again.
+        /// </summary>
         private async Task SendTestNotificationAsync()
         {
             IsTestNotificationButtonEnabled = false;
@@ -428,11 +441,19 @@ namespace RstViewModels.Settings
             // Blank slots are dropped so the test is sent only to the addresses that were entered.
             var recipients = _recipients.Select(x => x.Value).Where(x => !string.IsNullOrEmpty(x)).ToList();
 
-            await _mailNotifierModel.SendTestNotificationAsync(SenderAddress, recipients);
+            try
+            {
+                await _mailNotifierModel.SendTestNotificationAsync(SenderAddress, recipients);
 
-            await Task.Delay(TimeSpan.FromSeconds(2));
-
-            IsTestNotificationButtonEnabled = true;
+                await Task.Delay(TimeSpan.FromSeconds(2));
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                IsTestNotificationButtonEnabled = true;
+            }
         }
 
         /// <summary>

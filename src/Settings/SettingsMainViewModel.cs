@@ -61,9 +61,10 @@ namespace RstViewModels.Settings
             set
             {
                 // Only a real change raises PropertyChanged, so assigning the same page again does
-                // not make the view rebuild its content.
+                // not make the view rebuild its content. The page it replaces is disposed.
                 if (_selectedContext != value)
                 {
+                    (_selectedContext as IDisposable)?.Dispose();
                     _selectedContext = value;
                     OnPropertyChanged(nameof(SelectedContent));
                 }

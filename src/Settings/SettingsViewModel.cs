@@ -10,7 +10,7 @@ namespace RstViewModels.Settings
     /// <summary>
     /// Represents a viewModel for the settings page
     /// </summary>
-    public class SettingsViewModel : NotifyPropertyChanged, ISettingsViewModel
+    public class SettingsViewModel : NotifyPropertyChanged, ISettingsViewModel, IDisposable
     {
         #region Private Members
 
@@ -34,7 +34,7 @@ namespace RstViewModels.Settings
             _settingsModel = settingsModel;
             _resourceFetcher = resourceFetcher;
             // NotificationStatus is computed from the model, so it only refreshes in the view when
-            // the model raises this event.
+            // the model raises this event. Dispose removes the subscription.
             _settingsModel.SettingsStatusUpdated += OnNotificationStatusChanged;
             // The switch starts enabled; it is turned off only while a change to the rebuild
             // setting is in progress.
@@ -193,6 +193,11 @@ namespace RstViewModels.Settings
             return _resourceFetcher.Fetch(ResourceKeys.Settings);
         }
 
+        public void Dispose()
+        {
+            _settingsModel.SettingsStatusUpdated -= OnNotificationStatusChanged;
+        }
+
         private void OnNotificationStatusChanged(object sender, object e)
         {
             OnPropertyChanged(nameof(NotificationStatus));
@@ -207,12 +212,10 @@ namespace RstViewModels.Settings
             // Disables the switch while the model call runs, so the user cannot start a second
             // change before the first completes.
             IsAutomaticRebuildOnHotPlugSwitchEnabled = false;
-            // The view is notified only when the model reports success; on failure the switch
-            // keeps showing the model's current value.
-            if (await _settingsModel.SetAutomaticRebuildOnHotPlugStatus(rebuildOnHotPlug == true))
-            {
-                OnPropertyChanged(nameof(IsAutomaticRebuildOnHotPlugEnabled));
-            }
+            // The view is notified whether or not the model reports success, so on failure the
+            // switch goes back to the model's current value.
+            await _settingsModel.SetAutomaticRebuildOnHotPlugStatus(rebuildOnHotPlug == true);
+            OnPropertyChanged(nameof(IsAutomaticRebuildOnHotPlugEnabled));
 
             // Re-enabled whether or not the call succeeded.
             IsAutomaticRebuildOnHotPlugSwitchEnabled = true;

@@ -223,8 +223,8 @@ namespace RstViewModels.Components.Volume
 		{
 			ResourceKeys resultMessageResourceKey = isSuccessfull ? ResourceKeys.NotificationGenericSuccessEnabling : ResourceKeys.NotificationGenericFailureEnabling;
 			// Uses IsChecked after any revert, so the action word matches what the checkbox now
-			// shows; .Value throws if IsChecked is null.
-			ResourceKeys actionName = WindowFlushingBufferCheck.IsChecked.Value
+			// shows; an unknown (null) state reads as disable.
+			ResourceKeys actionName = WindowFlushingBufferCheck.IsChecked == true
 									? ResourceKeys.EnableNCQ
 									: ResourceKeys.DisableNCQ;
 			string toastTitle = _resourceFetcher.Fetch(ResourceKeys.WindowFlushingCheckbox);
