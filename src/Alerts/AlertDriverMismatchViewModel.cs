@@ -9,13 +9,13 @@ namespace RstViewModels.Alerts
         IAlertDriverMismatchModel _alertDriverMismatchModel;
         IResourceFetcher _resourceFetcher;
 
-        public AlertDriverMismatchViewModel(IAlertDriverMismatchModel alertDriverMismatchModel, IResourceFetcher resouceFetcher)
+        public AlertDriverMismatchViewModel(IAlertDriverMismatchModel alertDriverMismatchModel, IResourceFetcher resourceFetcher)
         {
             alertDriverMismatchModel.ThrowOnNull(nameof(alertDriverMismatchModel));
-            resouceFetcher.ThrowOnNull(nameof(resouceFetcher));
+            resourceFetcher.ThrowOnNull(nameof(resourceFetcher));
 
             _alertDriverMismatchModel = alertDriverMismatchModel;
-            _resourceFetcher = resouceFetcher;
+            _resourceFetcher = resourceFetcher;
         }
 
         public string DataTemplateResourceName => "AlertDriverMismatchDataTemplate";

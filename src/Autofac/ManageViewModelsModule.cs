@@ -96,27 +96,27 @@ namespace RstViewModels.Autofac
 
             // Resolves the dependencies once, when the factory is built, so every disk view model
             // it creates shares the same property factory and resource fetcher.
-            builder.Register<Func<IDiskModel, IDiskViewModel>>(args =>
+            builder.Register<Func<IDiskModel, IDiskViewModel>>(ctx =>
             {
-                var propFunc = args.Resolve<Func<IDiskModel, IDiskPropertiesViewModel>>();
-                var resourceFetcher = args.Resolve<IResourceFetcher>();
+                var propFunc = ctx.Resolve<Func<IDiskModel, IDiskPropertiesViewModel>>();
+                var resourceFetcher = ctx.Resolve<IResourceFetcher>();
                 return (IDiskModel diskModel) => new DiskViewModel(diskModel, propFunc, resourceFetcher);
             });
 
             // Builds a DiskViewModel with no disk model; the hybrid disk factory below passes this
             // in as its missing-disk factory.
-            builder.Register<Func<IDiskViewModel>>(args =>
+            builder.Register<Func<IDiskViewModel>>(ctx =>
             {
-                var resourceFetcher = args.Resolve<IResourceFetcher>();
+                var resourceFetcher = ctx.Resolve<IResourceFetcher>();
                 return () => new DiskViewModel(resourceFetcher);
             });
 
             // Third-party disks get their own factory so their property view models come from the
             // IThirdPartyDiskModel overload.
-            builder.Register<Func<IThirdPartyDiskModel, IDiskViewModel>>(args =>
+            builder.Register<Func<IThirdPartyDiskModel, IDiskViewModel>>(ctx =>
             {
-                var thirdPartyPropFunc = args.Resolve<Func<IThirdPartyDiskModel, IDiskPropertiesViewModel>>();
-                var resourceFetcher = args.Resolve<IResourceFetcher>();
+                var thirdPartyPropFunc = ctx.Resolve<Func<IThirdPartyDiskModel, IDiskPropertiesViewModel>>();
+                var resourceFetcher = ctx.Resolve<IResourceFetcher>();
                 return (IThirdPartyDiskModel diskModel) => new DiskViewModel(diskModel, thirdPartyPropFunc, resourceFetcher);
             });
 
@@ -169,15 +169,15 @@ namespace RstViewModels.Autofac
 
             // The switcher is captured per hybrid disk, so disk view models created inside it
             // switch contexts on that owner and not on one shared instance.
-            builder.Register<Func<IHybridDiskModel, IContextSwitcher<DiskContextEnum, IDiskModel>, IHybridDiskViewModel>>((args, parms) =>
+            builder.Register<Func<IHybridDiskModel, IContextSwitcher<DiskContextEnum, IDiskModel>, IHybridDiskViewModel>>((ctx, parms) =>
             {
-                var resourceFetcher = args.Resolve<IResourceFetcher>();
-                var optaneVolumeViewModelFunc = args.Resolve<Func<IOptaneControllerModel, IOptaneVolumeViewModel>>();
-                var diskViewModelFunc = args.Resolve<Func<IDiskModel, IContextSwitcher<DiskContextEnum, IDiskModel>, IDiskViewModel>>();
-                var missingDiskViewModelFunc = args.Resolve<Func<IDiskViewModel>>();
-                return (IHybridDiskModel hybirdModel, IContextSwitcher<DiskContextEnum, IDiskModel> switcher)
+                var resourceFetcher = ctx.Resolve<IResourceFetcher>();
+                var optaneVolumeViewModelFunc = ctx.Resolve<Func<IOptaneControllerModel, IOptaneVolumeViewModel>>();
+                var diskViewModelFunc = ctx.Resolve<Func<IDiskModel, IContextSwitcher<DiskContextEnum, IDiskModel>, IDiskViewModel>>();
+                var missingDiskViewModelFunc = ctx.Resolve<Func<IDiskViewModel>>();
+                return (IHybridDiskModel hybridModel, IContextSwitcher<DiskContextEnum, IDiskModel> switcher)
                     => new HybridDiskViewModel(resourceFetcher,
-                                               hybirdModel,
+                                               hybridModel,
                                                optaneVolumeViewModelFunc,
                                                // The disk action needs to be aware of the switcher.
                                                diskModel => diskViewModelFunc(diskModel, switcher),

@@ -103,9 +103,9 @@ namespace RstViewModels.Components
         /// <summary>
         /// Takes no null check, unlike the constructor.
         /// </summary>
-        public void Update(IPortModel args)
+        public void Update(IPortModel model)
         {
-            _model = args;
+            _model = model;
 
             PortLocation = _model.IsExternal ? _resourceFetcher.Fetch(ResourceKeys.UpstreamPort) : _resourceFetcher.Fetch(ResourceKeys.DownstreamPort);
             PortNumber =  _model.PhyAddressPort.ToString();

@@ -100,10 +100,10 @@ namespace RstViewModels.Manage
 			Cancel();
 		}
 
-		void SendActionToast(bool isSucessfull)
+		void SendActionToast(bool isSuccessful)
 		{
 			var actionHeaderKey = ResourceKeys.RebuildVolumeAction;
-			var actionResultKey = isSucessfull ? ResourceKeys.RebuildInProgress : ResourceKeys.RebuildFailed;
+			var actionResultKey = isSuccessful ? ResourceKeys.RebuildInProgress : ResourceKeys.RebuildFailed;
 			_toast.SendInfo(_resourceFetcher.Fetch(actionHeaderKey), _resourceFetcher.Fetch(actionResultKey));
 		}
 

@@ -21,7 +21,7 @@ namespace RstViewModels.Optane
 
         private System.Func<IEnumerable<IControllerModel>> _controllersFunc;
 
-        private System.Func<IEnumerable<IOptaneStatus>> _optaneStausFunc;
+        private System.Func<IEnumerable<IOptaneStatus>> _optaneStatusFunc;
 
        
 
@@ -38,7 +38,7 @@ namespace RstViewModels.Optane
         {
             _resourceFetcher = resourceFetcher;
             _controllersFunc = controllersFunc;
-            _optaneStausFunc = optaneStatusFunc;
+            _optaneStatusFunc = optaneStatusFunc;
 
             CheckViewModels = new ObservableCollection<CheckViewModel>();
             // Runs once by hand so the list is filled before the first status event.
@@ -62,7 +62,7 @@ namespace RstViewModels.Optane
             {
                 // Disks with a VMD need remap before they can work with 
                 // optane.
-                if (_optaneStausFunc().Any(s => s.RequiresVMDRemap))
+                if (_optaneStatusFunc().Any(s => s.RequiresVMDRemap))
                 {
                     // With no status, only one cause is reported, and VMD remap takes priority
                     // over AHCI mode.

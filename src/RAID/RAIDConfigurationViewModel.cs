@@ -84,20 +84,20 @@ namespace RstViewModels.RAID
         /// <summary>
         /// Initializes a new instance of the <c>RAIDConfigurationViewModel</c> class
         /// </summary>
-        /// <param name="swticher">The context switcher object for switching context during array creation process.</param>
+        /// <param name="switcher">The context switcher object for switching context during array creation process.</param>
         /// <param name="config">Array configuration for the array that needs to be created</param>
         /// <param name="modelCreationFunc">Model creation function</param>
         /// <param name="diskViewModelFunc">Disk view model creation function</param>
         /// <param name="resourceFetcher">The resource fetcher</param>
         public RAIDConfigurationViewModel(IContextSwitcher<RAIDContextEnum, 
-            IRAIDDataModel> swticher, 
+            IRAIDDataModel> switcher, 
             IRAIDDataModel config, 
             Func<IRAIDDataModel, IRAIDConfigurationModel> modelCreationFunc, 
             Func<IDiskModel, IDiskViewModel> diskViewModelFunc,
             IResourceFetcher resourceFetcher)
         {
             _diskViewModelFunc = diskViewModelFunc;
-            _switcher = swticher;
+            _switcher = switcher;
             _resourceFetcher = resourceFetcher;
             // The model is built from the incoming configuration, and all the state below is read
             // from it, so it has to come first.

@@ -258,12 +258,12 @@ namespace RstViewModels.RAID
         }
 
         private void SendWriteBackCacheToast(bool isSuccessfull, IVolumeModel model,
-            VolumeCachePolicyEnum oldCachePolcy)
+            VolumeCachePolicyEnum oldCachePolicy)
         {
             var title = _resourceFetcher.Fetch(ResourceKeys.WriteBackTitle);
             // Item2 of the TryGetEnumString result is used directly, so whatever string it holds
             // when the lookup fails goes into the message.
-            var oldPolicyString = _resourceFetcher.TryGetEnumString(oldCachePolcy).Item2;
+            var oldPolicyString = _resourceFetcher.TryGetEnumString(oldCachePolicy).Item2;
             var newPolicyString = _resourceFetcher.TryGetEnumString(model.CachePolicy).Item2;
             var message = isSuccessfull
                 ? string.Format(_resourceFetcher.Fetch(ResourceKeys.WriteBackSucceeded), oldPolicyString,

@@ -209,7 +209,7 @@ namespace RstViewModels.RAID
 
         private void SetInitialBusTypeValue(DiskTypeEnum busType)
         {
-            var defalutValue = BusTypes.Where(x => x.IsEnabled).FirstOrDefault();
+            var defaultValue = BusTypes.Where(x => x.IsEnabled).FirstOrDefault();
             // The stored bus is restored only if it is still enabled. Otherwise the first enabled
             // bus is checked, and if none is enabled nothing is checked and Next stays disabled.
             var initialValue = BusTypes.Where(x => x.Content == busType && x.IsEnabled).FirstOrDefault();
@@ -217,9 +217,9 @@ namespace RstViewModels.RAID
             {
                 initialValue.IsChecked = true;
             }
-            else if(defalutValue != null)
+            else if(defaultValue != null)
             {
-                defalutValue.IsChecked = true;
+                defaultValue.IsChecked = true;
             }
         }
 

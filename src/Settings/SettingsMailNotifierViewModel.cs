@@ -263,15 +263,15 @@ namespace RstViewModels.Settings
 
                 foreach (var recipient in _mailNotifierModel.Recipients)
                 {
-                    ValidableStringWrapper validableNortificationRecipient = new ValidableStringWrapper()
+                    ValidableStringWrapper validableNotificationRecipient = new ValidableStringWrapper()
                     {
                         Value = recipient,
                         AutomationId = $"{i}"
                     };
 
-                    validableNortificationRecipient.PropertyChanged += Recipient_PropertyChanged;
+                    validableNotificationRecipient.PropertyChanged += Recipient_PropertyChanged;
 
-                    _recipients.Add(validableNortificationRecipient);
+                    _recipients.Add(validableNotificationRecipient);
 
                     i++;
                 }

@@ -27,19 +27,19 @@ namespace RstViewModels.Informations.Notes
         #endregion
 
         /// <exception cref="ArgumentNullException">
-        /// Parameter <param name="mainContextSwitcher"> cannot be null.
+        /// Parameter <param name="mainViewModelFunc"> cannot be null.
         /// or
         /// Parameter <param name="settingsModel"> cannot be null.
         /// </exception>
-        public VMDRemappingNoteViewModel(ISettingsModel settingsModel, Func<IMainViewModel> mainContextSwitcher, INotesPriorities priorities)
+        public VMDRemappingNoteViewModel(ISettingsModel settingsModel, Func<IMainViewModel> mainViewModelFunc, INotesPriorities priorities)
         {
             priorities.ThrowOnNull(nameof(priorities));
             settingsModel.ThrowOnNull(nameof(settingsModel));
-            mainContextSwitcher.ThrowOnNull(nameof(mainContextSwitcher));
+            mainViewModelFunc.ThrowOnNull(nameof(mainViewModelFunc));
 
             _priorities = priorities;
             _settingsModel = settingsModel;
-            _mainViewModelFunc = mainContextSwitcher;
+            _mainViewModelFunc = mainViewModelFunc;
         }
 
         public uint Priority => _priorities.GetPriority<VMDRemappingNoteViewModel>();
