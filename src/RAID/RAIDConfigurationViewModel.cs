@@ -316,9 +316,8 @@ namespace RstViewModels.RAID
         {
             get 
             { 
-                // One step of the slider is 1,073,741,824 bytes (1024 x 1024 x 1024, that is 1
-                // GiB).
-                return 1024 * 1024 * 1024; 
+                // One step of the slider is 1 GiB.
+                return RaidRules.GiB; 
             }
         }
 
@@ -597,11 +596,11 @@ namespace RstViewModels.RAID
             {
                 // Both differences are unsigned, so a size below the minimum wraps around to a
                 // huge number.
-                var diff1 = VolumeSize - MinVolumeSize;
+                var sizeAboveMinimum = VolumeSize - MinVolumeSize;
                 // When max equals min the division is 0/0 or x/0, which gives NaN or infinity in
                 // double arithmetic rather than throwing.
-                var diff2 = MaxVolumeSize - MinVolumeSize;
-                volumeSizePercentage = 100.0 * ((double)diff1 / (double)diff2);
+                var sizeRange = MaxVolumeSize - MinVolumeSize;
+                volumeSizePercentage = 100.0 * ((double)sizeAboveMinimum / sizeRange);
                 volumeSizePercentage = Math.Floor(volumeSizePercentage + 0.5);
             }
 
@@ -624,24 +623,23 @@ namespace RstViewModels.RAID
             // so the summary has no link to the selection list.
             var selectedDisks = selectedDisksModel.Select(x =>
             {
-                Func<IDiskModel, IDiskPropertiesViewModel> by = y =>
+                Func<IDiskModel, IDiskPropertiesViewModel> propertiesFunc = y =>
                 {
                     return new DiskPropertiesViewModel(y, _resourceFetcher);
                 };
 
-                return new DiskViewModel(x, by, _resourceFetcher);
+                return new DiskViewModel(x, propertiesFunc, _resourceFetcher);
             });
 
 
-            var proposedArray = new ProposedConfigurationViewModel()
+            // Swaps in a new instance without raising PropertyChanged on its own; callers refresh
+            // all bindings afterwards.
+            _proposedArrayViewModel = new ProposedConfigurationViewModel()
             {
                 Name = _creationModel.VolumeName,
                 Type = _resourceFetcher.GetEnumString(_creationModel.SelectedRaidLevel),
                 SelectedDisks = new ObservableCollection<IDiskViewModel>(selectedDisks)
             };
-            // Swaps in a new instance without raising PropertyChanged on its own; callers refresh
-            // all bindings afterwards.
-            _proposedArrayViewModel = proposedArray;
         }
 
         /// <summary>
