@@ -103,7 +103,7 @@ namespace RstViewModels.Main
         /// </summary>
         public void SwitchMainContext(MainContextEnum context)
         {
-            SelectedPage = context == MainContextEnum.Settings ? (IContext)SettingsMainViewModel : _manageViewModel;
+            SelectedPage = context == MainContextEnum.Settings ? SettingsMainViewModel : _manageViewModel;
         }
     }
 }

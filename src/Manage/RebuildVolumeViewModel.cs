@@ -102,9 +102,8 @@ namespace RstViewModels.Manage
 
 		void SendActionToast(bool isSuccessful)
 		{
-			var actionHeaderKey = ResourceKeys.RebuildVolumeAction;
 			var actionResultKey = isSuccessful ? ResourceKeys.RebuildInProgress : ResourceKeys.RebuildFailed;
-			_toast.SendInfo(_resourceFetcher.Fetch(actionHeaderKey), _resourceFetcher.Fetch(actionResultKey));
+			_toast.SendInfo(_resourceFetcher.Fetch(ResourceKeys.RebuildVolumeAction), _resourceFetcher.Fetch(actionResultKey));
 		}
 
 		void Cancel()

@@ -36,8 +36,6 @@ namespace RstViewModels.Optane
 
             IsResetEnabled = true;
 
-            _toast = toast;
-
             // Other statuses send no toast.
             switch (model.Status)
             {

@@ -158,9 +158,7 @@ namespace RstViewModels.RAID
             OnPropertyChanged("BackCommand");
             OnPropertyChanged("CreateVolumeCommand");
 
-            var createVolumeResult = await _confirmationModel.CreateVolume();
-            var isVolumeCreated = createVolumeResult.Item1;
-            var createdVolume = createVolumeResult.Item2;
+            var (isVolumeCreated, createdVolume) = await _confirmationModel.CreateVolume();
             // The creation toast is sent whether creation succeeded or failed. The cache and
             // parity steps run only after a successful creation.
             SendCreateVolumeToast(isVolumeCreated, createdVolume);
@@ -173,17 +171,13 @@ namespace RstViewModels.RAID
                     // The policy is captured before the change so the toast can show both the old
                     // and new values.
                     var oldCachePolicy = createdVolume.CachePolicy;
-                    var setWriteBackCachResult = await _confirmationModel.SetWriteBackCache();
-                    var isSetWriteBackCacheSuccessful = setWriteBackCachResult.Item1;
-                    var configVolume = setWriteBackCachResult.Item2;
+                    var (isSetWriteBackCacheSuccessful, configVolume) = await _confirmationModel.SetWriteBackCache();
                     SendWriteBackCacheToast(isSetWriteBackCacheSuccessful, configVolume, oldCachePolicy);
                 }
 
                 if (_config.InitializeParity == true)
                 {
-                    var initializeVolumeResult = await _confirmationModel.InitializeParity();
-                    var isInitializeVolumeSuccessful = initializeVolumeResult.Item1;
-                    var initializedVolume = initializeVolumeResult.Item2;
+                    var (isInitializeVolumeSuccessful, initializedVolume) = await _confirmationModel.InitializeParity();
                     SendInitializeVolumeToast(isInitializeVolumeSuccessful, initializedVolume);
                 }
             }
