@@ -115,18 +115,12 @@ namespace RstViewModels.Components.Volume
 
 		private void SwitchToView(object contextObj)
 		{
-			VolumeContextEnum context;
-			try
+			// The view passes the context as a boxed value; anything that is no context value is
+			// ignored and no switch happens.
+			if (contextObj.TryToEnum(out VolumeContextEnum context))
 			{
-				// The view passes the context as a boxed value; anything Enum.ToObject cannot
-				// convert is ignored and no switch happens.
-				context = (VolumeContextEnum)Enum.ToObject(typeof(VolumeContextEnum), contextObj);
+				_contextSwitcher.SwitchContext(context, _model);
 			}
-			catch
-			{
-				return;
-			}
-			_contextSwitcher.SwitchContext(context, _model);
 		}
 
 		/// <summary>
